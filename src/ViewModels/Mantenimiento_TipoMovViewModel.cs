@@ -1,0 +1,114 @@
+using CytaVo.Data;
+using CytaVo.Models;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+
+
+namespace CytaVo.ViewModels
+{
+    // --- VIEWMODEL PARA Mantenimiento_TipoMov.axaml ---
+    public partial class Mantenimiento_TipoMovViewModel : ViewModelBase
+    {
+        /// <summary>
+        /// Same shape as the concept screen: Save is enabled only while not working and with a
+        /// non-blank Nombre.
+        /// </summary>
+        public Mantenimiento_TipoMovViewModel()   // constructor de la clase
+        {
+            NuevoTipoMovCommand = new RelayCommand(ModoNuevoTipoMov, PuedeHabilitarBotones_tipoMov);
+            GuardarRegistrosCommand = new AsyncRelayCommand(GuardarTipoMovAsync, PuedeGuardarTipoMov);
+            CancelarCommand = new RelayCommand(IniciarTipoMov, PuedeHabilitarBotones_tipoMov);
+
+            // Carga inicial de datos
+            IniciarTipoMov();
+        }
+
+        /// <summary>
+        /// Async void: an exception from the query is not caught and IsWorking stays true.
+        /// </summary>
+        private async void IniciarTipoMov() // carga inicial de datos
+        {
+            IsWorking = true;
+            var todos = await _dbService.ObtenerTodosTipoMovAsync();
+
+            // Mostramos solo los que son 'Movimiento' (IsActive = true)
+            TipoMovimientos = new ObservableCollection<TipoMovimiento>(todos.Where(t => t.IsActive));
+
+            IsWorking = false;
+            OnPropertyChanged(nameof(PuedeEditar));
+        }
+
+        // ?? NUEVO COMANDO: New
+        public IRelayCommand NuevoTipoMovCommand { get; }
+
+        /// <summary>
+        /// The new row exists only in memory, with ID 0, until Save inserts it.
+        /// </summary>
+        private async void ModoNuevoTipoMov()
+        {
+            var nuevaEntrada = new TipoMovimiento  // crea nuevo registro vacio
+            {
+                Nombre = "Nuevo Tipo de Movimiento",
+                IsActive = true // aseguramos que el nuevo registro está activo, no es necesario porque ya el valor por defecto es true
+            };
+            TipoMovimientos.Add(nuevaEntrada); // agrega el nuevo registro a la coleccion
+            OnPropertyChanged(nameof(PuedeEditar));
+        }
+
+        // ?? COMANDO DE GUARDADO (Lógica que llama al servicio)
+        public IAsyncRelayCommand GuardarRegistrosCommand { get; }
+
+        /// <summary>
+        /// Inserts rows whose ID is 0 one by one; changes to existing rows are not saved here.
+        /// </summary>
+        private async Task GuardarTipoMovAsync()
+        {
+            IsWorking = true; // frena y desabilita botones durante guardado
+            // Rows whose ID is not updated after insert would be inserted again on the next Save.
+            foreach (var tipomov in TipoMovimientos.Where(t => t.ID == 0)) // solo los que no tienen ID (nuevos registros)
+            {
+                await _dbService.InsertarTipoMovAsync(tipomov);
+            }
+            IsWorking = false;
+            Debug.WriteLine("Registro(s) guardados/actualizados");
+        }
+        private bool PuedeGuardarTipoMov() // deshabilita el boton de "Guardar" si no hay datos en los campos o si se está trabajando
+        {
+            // Es mejor hacer la validación menos estricta en el string
+            return !IsWorking
+                && !string.IsNullOrWhiteSpace(Nombre);
+
+        }
+        private bool PuedeHabilitarBotones_tipoMov() // deshabilita los 3 botones de la derecha durante operaciones
+        {
+            return !IsWorking;
+        }
+
+        // ?? COMANDO CANCELAR
+        public IRelayCommand CancelarCommand { get; }
+
+        // ----------------------------------------------
+        // ?? PROPIEDADES PARA BINDING DIRECTO
+        // ----------------------------------------------
+
+        private ObservableCollection<TipoMovimiento> _tipoMovimientos;  //  Propiedad principal
+        public ObservableCollection<TipoMovimiento> TipoMovimientos
+        {
+            get => _tipoMovimientos;
+            set => SetProperty(ref _tipoMovimientos, value);
+        }
+
+        private string _nombre;   //  LADO IZQUIERDO, pasado al TipoMovModel, lde "Nombre" a "nuevaEntrada.Nombre" de "ModoNuevoTipoMov"
+        public string Nombre
+        {
+            get => _nombre;
+            set
+            {
+                SetProperty(ref _nombre, value);    // notifica cambio a la UI
+            }
+        }
+        // ----------------------------------------------
+    }
+}

@@ -1,0 +1,148 @@
+using CytaVo.Models;
+using CytaVo.Views;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+
+
+namespace CytaVo.ViewModels
+{
+    // --- VIEWMODEL PARA MovimientoWindow ---
+    public partial class MovimientoWindowViewModel : ViewModelBase
+    {
+        /// <summary>
+        /// The combo lists are filled before the commands are created; FechaMov starts at the
+        /// DateTimeOffset default and MontoDecimal at zero.
+        /// </summary>
+        public MovimientoWindowViewModel() // implementado al seleccionar "Nuevo Movimiento" en la ventana principal
+        {
+            CargarListasDesplegables();
+
+            SalirCommand = new RelayCommand(Salir);
+            GuardarDatosAsyncCommand = new RelayCommand(GuardarDatos); // el nombre del comando debe ser unico
+        }
+
+        /// <summary>
+        /// Closes the application's main window, not only this window.
+        /// </summary>
+        private void Salir()
+        {
+            var current = Avalonia.Application.Current?.ApplicationLifetime
+            as Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime;
+
+            current?.MainWindow?.Close(); // reomendado: SecondWindow?.Close();  o current?.Shutdown();
+        }
+
+        /// <summary>
+        /// Builds a MovimientoViewModel from the form and only writes it to the debug output;
+        /// nothing is sent to the database here.
+        /// </summary>
+        private void GuardarDatos()
+        {
+            // captura los datos de la ventana y los envía a la base de datos
+            var _item = new MovimientoViewModel
+            {
+                ID = this._MovID,
+                FechaMovimiento = this.FechaMov.DateTime,
+                DepartTrabajoID = this.DepartaDepartTrabajoSeleccionado.ID,
+                TipoMovID = this.TipoMovimientoSelecionado.ID,
+                ConceptoID = this.ConceptoSeleccionado.ID,
+                Monto = this.MontoDecimal,
+                Descripcion = this.Descripcion
+            };
+            // Example output: 25-11-06, id 1, id 5, 6450, Comida.
+            Debug.WriteLine($"Guardar: {_item.FechaMovimiento}, {_item.DepartTrabajoID}, {_item.TipoMovID}, {_item.Monto}, {_item.Descripcion} \n");
+            // ej: 25-11-06, id 1, id 5, 6450, Comida
+        }
+
+        // ----------------------------------------------
+        // 🔷 PROPIEDADES PARA BINDING DIRECTO
+        // ----------------------------------------------
+
+        // 🟢 Listas para los ComboBoxes (CARGADAS INDIRECTAMENTA POR EL CONSTRUCTOR DE ARRIBA)
+        private ObservableCollection<DepartTrabajo> _depart_Trabajos;
+
+        public ObservableCollection<DepartTrabajo> DepartTrabajos
+        {
+            get => _depart_Trabajos;
+            set => SetProperty(ref _depart_Trabajos, value);
+        }
+
+        private DepartTrabajo _depart_TrabajoSeleccionado;
+
+        /// <summary>
+        /// The name of this property must match the binding in the view.
+        /// </summary>
+        public DepartTrabajo DepartaDepartTrabajoSeleccionado
+        {
+            get => _depart_TrabajoSeleccionado;
+            set => SetProperty(ref _depart_TrabajoSeleccionado, value);
+        }
+
+        private ObservableCollection<TipoMovimiento> _tipoMovimientos;
+
+        public ObservableCollection<TipoMovimiento> TipoMovimientos
+        {
+            get => _tipoMovimientos;
+            set => SetProperty(ref _tipoMovimientos, value);
+        }
+
+        private TipoMovimiento _tipoMovimientoSelecionado;
+
+        public TipoMovimiento TipoMovimientoSelecionado
+        {
+            get => _tipoMovimientoSelecionado;
+            set => SetProperty(ref _tipoMovimientoSelecionado, value);
+        }
+
+        private ObservableCollection<Concepto> _conceptos;
+
+        public ObservableCollection<Concepto> Conceptos
+        {
+            get => _conceptos;
+            set => SetProperty(ref _conceptos, value);
+        }
+
+        private Concepto _conceptoSeleccionado;
+
+        public Concepto ConceptoSeleccionado
+        {
+            get => _conceptoSeleccionado;
+            set => SetProperty(ref _conceptoSeleccionado, value);
+        }
+
+        // 🟢 Valor inicial del NumericUpDown
+        private decimal _montoDecimal;
+
+        public decimal MontoDecimal
+        {
+            get { return _montoDecimal; }
+            set { SetProperty(ref _montoDecimal, value); }
+        }
+
+        // 🟢 Fecha inicial del DatePicker
+        private DateTimeOffset _fechaMov;
+
+        public DateTimeOffset FechaMov
+        {
+            get { return _fechaMov; }
+            set { SetProperty(ref _fechaMov, value); }
+        }
+
+        // 🟢 Valor inicial del TextBox
+        private string _descripcion;
+
+        public string Descripcion
+        {
+            get => _descripcion;
+            set { SetProperty(ref _descripcion, value); }
+        }
+
+        // ----------------------------------------------
+        // 🔷 COMANDOS
+        // ----------------------------------------------
+        public IRelayCommand SalirCommand { get; }
+        public IRelayCommand GuardarDatosAsyncCommand { get; }
+    }
+}
