@@ -1,4 +1,3 @@
-using CytaVo.Data;
 using CytaVo.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -10,6 +9,8 @@ namespace CytaVo.ViewModels
     // --- VIEWMODEL PARA Mantenimiento_Concepto.axaml ---
     public partial class Mantenimiento_ConceptoViewModel : ViewModelBase
     {
+        private readonly FinanzasRepository _dbService = new();
+
         /// <summary>
         /// Commands are built before the first load so the view can bind to them at once; the load
         /// itself runs without being awaited.
@@ -31,7 +32,7 @@ namespace CytaVo.ViewModels
         private async void IniciarConceptos() // carga inicial de datos
         {
             IsWorking = true;
-            var todos = await _dbService.ObtenerTodosConceptoAsync();
+            var todos = await _dbService.GetAllConceptosAsync();
 
             // Mostramos solo los que son 'Movimiento' (IsActive = true)
             Conceptos = new ObservableCollection<Concepto>(todos.Where(t => t.IsActive));
@@ -72,7 +73,7 @@ namespace CytaVo.ViewModels
             // the same row again.
             foreach (var concepto in Conceptos.Where(t => t.ID == 0)) // solo los que no tienen ID (nuevos registros)
             {
-                await _dbService.InsertarConceptoAsync(concepto);
+                await _dbService.CreateConceptoAsync(concepto);
             }
             IsWorking = false;
             Debug.WriteLine("Registro(s) guardados/actualizados");
@@ -115,6 +116,8 @@ namespace CytaVo.ViewModels
                 SetProperty(ref _nombre, value);    // notifica cambio a la UI
             }
         }
+
+        public Concepto ConceptoSeleccionado { get; set; }
         // ----------------------------------------------
     }
 }

@@ -1,4 +1,3 @@
-using CytaVo.Data;
 using CytaVo.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -11,6 +10,8 @@ namespace CytaVo.ViewModels
 {
     public partial class Mantenimiento_DepartTrabajoViewModel : ViewModelBase
     {
+        private readonly FinanzasRepository _dbService = new();
+
         /// <summary>
         /// Unlike the concept and type screens, Save here has no can-execute check, so it stays
         /// enabled during a load.
@@ -31,7 +32,7 @@ namespace CytaVo.ViewModels
         private async void IniciarGruposTrabajo()
         {
             IsWorking = true;
-            var todos = await _dbService.ObtenerTodosDepartTrabajoAsync();
+            var todos = await _dbService.GetAllDepartamentosAsync();
 
             // Mostramos solo los que son 'Grupo' (IsActive = true)
             GruposTrabajo = new ObservableCollection<DepartTrabajo>(todos.Where(t => t.IsActive));
@@ -70,7 +71,7 @@ namespace CytaVo.ViewModels
         {
             var ultimo = GruposTrabajo?.LastOrDefault();
             if (ultimo == null) return;
-            await _dbService.InsertarDepartTrabajoAsync(ultimo);
+            await _dbService.CreateDepartamentoAsync(ultimo);
             // IsWorking is cleared here but never set at the start of this method.
             IsWorking = false;
             Debug.WriteLine($"DepartTrabajo guardado/actualizado.'{ultimo.Nombre}'­­­­'{ultimo.Descripcion}'");
@@ -122,6 +123,8 @@ namespace CytaVo.ViewModels
                 SetProperty(ref _descripcion, value);    // notifica cambio a la UI
             }
         }
+
+        public DepartTrabajo GrupoSeleccionado { get; set; }
         // ----------------------------------------------
     }
 }

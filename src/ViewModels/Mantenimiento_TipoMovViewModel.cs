@@ -1,4 +1,3 @@
-using CytaVo.Data;
 using CytaVo.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -11,6 +10,8 @@ namespace CytaVo.ViewModels
     // --- VIEWMODEL PARA Mantenimiento_TipoMov.axaml ---
     public partial class Mantenimiento_TipoMovViewModel : ViewModelBase
     {
+        private readonly FinanzasRepository _dbService = new();
+
         /// <summary>
         /// Same shape as the concept screen: Save is enabled only while not working and with a
         /// non-blank Nombre.
@@ -31,7 +32,7 @@ namespace CytaVo.ViewModels
         private async void IniciarTipoMov() // carga inicial de datos
         {
             IsWorking = true;
-            var todos = await _dbService.ObtenerTodosTipoMovAsync();
+            var todos = await _dbService.GetAllTiposMovimientoAsync();
 
             // Mostramos solo los que son 'Movimiento' (IsActive = true)
             TipoMovimientos = new ObservableCollection<TipoMovimiento>(todos.Where(t => t.IsActive));
@@ -69,7 +70,7 @@ namespace CytaVo.ViewModels
             // Rows whose ID is not updated after insert would be inserted again on the next Save.
             foreach (var tipomov in TipoMovimientos.Where(t => t.ID == 0)) // solo los que no tienen ID (nuevos registros)
             {
-                await _dbService.InsertarTipoMovAsync(tipomov);
+                await _dbService.CreateTipoMovimientoAsync(tipomov);
             }
             IsWorking = false;
             Debug.WriteLine("Registro(s) guardados/actualizados");
@@ -109,6 +110,8 @@ namespace CytaVo.ViewModels
                 SetProperty(ref _nombre, value);    // notifica cambio a la UI
             }
         }
+
+        public TipoMovimiento TipoMovSeleccionado { get; set; }
         // ----------------------------------------------
     }
 }

@@ -11,6 +11,14 @@ namespace CytaVo.ViewModels
     // --- VIEWMODEL PARA MovimientoWindow ---
     public partial class MovimientoWindowViewModel : ViewModelBase
     {
+        private readonly FinanzasRepository _repository = new();
+        private int _MovID;
+
+        /// <summary>
+        /// Raised once a movement is stored, so that the main window reloads its list.
+        /// </summary>
+        public event EventHandler? ReloadEvent;
+
         /// <summary>
         /// The combo lists are filled before the commands are created; FechaMov starts at the
         /// DateTimeOffset default and MontoDecimal at zero.
@@ -21,6 +29,16 @@ namespace CytaVo.ViewModels
 
             SalirCommand = new RelayCommand(Salir);
             GuardarDatosAsyncCommand = new RelayCommand(GuardarDatos); // el nombre del comando debe ser unico
+        }
+
+        /// <summary>
+        /// Fills the three combos from the DepartTrabajo, TipoMovimiento and Concepto tables.
+        /// </summary>
+        private async void CargarListasDesplegables()
+        {
+            DepartTrabajos = new ObservableCollection<DepartTrabajo>(await _repository.GetAllDepartamentosAsync());
+            TipoMovimientos = new ObservableCollection<TipoMovimiento>(await _repository.GetAllTiposMovimientoAsync());
+            Conceptos = new ObservableCollection<Concepto>(await _repository.GetAllConceptosAsync());
         }
 
         /// <summary>

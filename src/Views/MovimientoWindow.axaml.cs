@@ -6,7 +6,7 @@ namespace CytaVo.Views
     public partial class MovimientoWindow : Window
     {
         /// <summary>
-        /// Caller must set a MovimientoViewModel DataContext; compiled bindings expect that type.
+        /// Caller must set a MovimientoWindowViewModel DataContext; compiled bindings expect that type.
         /// </summary>
         public MovimientoWindow()
         {

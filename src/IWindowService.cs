@@ -1,0 +1,10 @@
+using Avalonia.Controls;
+
+namespace CytaVo;
+
+public interface IWindowService
+{
+    Window? GetWindowForViewModel(object viewModel);
+    Window? GetActiveWindow();
+    Window? GetMainWindow();
+}
