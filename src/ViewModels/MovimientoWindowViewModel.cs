@@ -28,7 +28,7 @@ namespace CytaVo.ViewModels
             CargarListasDesplegables();
 
             SalirCommand = new RelayCommand(Salir);
-            GuardarDatosAsyncCommand = new RelayCommand(GuardarDatos); // el nombre del comando debe ser unico
+            GuardarDatosAsyncCommand = new AsyncRelayCommand(GuardarDatos); // el nombre del comando debe ser unico
         }
 
         /// <summary>
@@ -53,10 +53,10 @@ namespace CytaVo.ViewModels
         }
 
         /// <summary>
-        /// Builds a MovimientoViewModel from the form and only writes it to the debug output;
-        /// nothing is sent to the database here.
+        /// Builds a MovimientoViewModel from the form, stores it as a movement registered now and
+        /// raises ReloadEvent.
         /// </summary>
-        private void GuardarDatos()
+        private async Task GuardarDatos()
         {
             // captura los datos de la ventana y los envía a la base de datos
             var _item = new MovimientoViewModel
@@ -69,6 +69,17 @@ namespace CytaVo.ViewModels
                 Monto = this.MontoDecimal,
                 Descripcion = this.Descripcion
             };
+            await _repository.CreateMovimientoAsync(new Movimiento
+            {
+                Monto = _item.Monto,
+                TipoMov = _item.TipoMovID,
+                DeptoTrabajo = _item.DepartTrabajoID,
+                Concepto = _item.ConceptoID,
+                FechaMovimiento = _item.FechaMovimiento,
+                FechaRegistro = DateTime.Now,
+                Descripcion = _item.Descripcion
+            });
+            ReloadEvent?.Invoke(this, EventArgs.Empty);
             // Example output: 25-11-06, id 1, id 5, 6450, Comida.
             Debug.WriteLine($"Guardar: {_item.FechaMovimiento}, {_item.DepartTrabajoID}, {_item.TipoMovID}, {_item.Monto}, {_item.Descripcion} \n");
             // ej: 25-11-06, id 1, id 5, 6450, Comida

@@ -1,6 +1,11 @@
+using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
+using CommunityToolkit.Mvvm.Input;
 using CytaVo.Models;
 using CytaVo.ViewModels;
+using CytaVo.Views;
 
 namespace CytaVo.Tests;
 
@@ -32,5 +37,40 @@ public class MainWindowTests
 
         Assert.False(window.IsVisible);
         Assert.DoesNotContain(window, TestApp.Lifetime.Windows);
+    }
+
+    [AvaloniaFact]
+    public async Task Agregar_movimiento_stores_what_the_form_holds_and_reloads_the_grid()
+    {
+        var repo = TestApp.NuevaBase();
+        var depto = await repo.CreateDepartamentoAsync(new DepartTrabajo { Nombre = "Ventas" });
+        var tipo = await repo.CreateTipoMovimientoAsync(new TipoMovimiento { Nombre = "Gasto" });
+        var concepto = await repo.CreateConceptoAsync(new Concepto { Nombre = "Comida" });
+        var principal = (MainWindowViewModel)TestApp.AbrirVentanaPrincipal().DataContext!;
+
+        principal.AgregarMovimientoCommand.Execute(null);
+        var form = TestApp.Lifetime.Windows.OfType<MovimientoWindow>().Single();
+        var vm = (MovimientoWindowViewModel)form.DataContext!;
+        var monto = form.GetVisualDescendants().OfType<TextBox>().Single(t => t.Watermark == "Ingrese el monto");
+        vm.DepartaDepartTrabajoSeleccionado = vm.DepartTrabajos.Single();
+        vm.TipoMovimientoSelecionado = vm.TipoMovimientos.Single();
+        vm.ConceptoSeleccionado = vm.Conceptos.Single();
+        foreach (var (tecleado, dia) in new[] { ("6450", 6), ("6450.50", 7) })
+        {
+            monto.Focus();
+            monto.SelectAll();
+            foreach (var letra in tecleado)
+                form.KeyTextInput(letra.ToString());
+            vm.FechaMov = new DateTimeOffset(2026, 11, dia, 0, 0, 0, TimeSpan.Zero);
+            vm.Descripcion = "Almuerzo " + dia;
+            await ((IAsyncRelayCommand)vm.GuardarDatosAsyncCommand).ExecuteAsync(null);
+        }
+
+        var guardados = (await repo.GetAllMovimientosAsync()).ToList();
+        Assert.Equal(new[] { 6450m, 6450.50m }, guardados.Select(m => m.Monto).OrderBy(m => m));
+        var ultimo = guardados.Single(m => m.Monto == 6450.50m);
+        Assert.Equal((tipo, depto, concepto, new DateTime(2026, 11, 7), "Almuerzo 7"), (ultimo.TipoMov, ultimo.DeptoTrabajo, ultimo.Concepto, ultimo.FechaMovimiento, ultimo.Descripcion));
+        Assert.True(DateTime.Now - ultimo.FechaRegistro < TimeSpan.FromMinutes(1));
+        Assert.Equal(new[] { "Almuerzo 7", "Almuerzo 6" }, principal.Movimientos.Select(m => m.Descripcion));
     }
 }
