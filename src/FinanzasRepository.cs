@@ -213,7 +213,7 @@ namespace CytaVo;
                     SET Nombre = @Nombre
                     WHERE Id = @Id;";
 
-            var rowsAffected = await connection.ExecuteAsync(sql, concepto);
+            var rowsAffected = await connection.ExecuteAsync(sql, new { concepto.Nombre, Id = concepto.ID });
             return rowsAffected > 0;
         }
         #endregion
@@ -243,7 +243,7 @@ namespace CytaVo;
                         Descripcion = @Descripcion
                     WHERE Id = @Id;";
 
-    var rowsAffected = await connection.ExecuteAsync(sql, departamento);
+    var rowsAffected = await connection.ExecuteAsync(sql, new { departamento.Nombre, departamento.Descripcion, Id = departamento.ID });
     return rowsAffected > 0;
 }
 
@@ -272,7 +272,7 @@ namespace CytaVo;
                     SET Nombre = @Nombre
                     WHERE Id = @Id;";
 
-            var rowsAffected = await connection.ExecuteAsync(sql, tipomov);
+            var rowsAffected = await connection.ExecuteAsync(sql, new { tipomov.Nombre, Id = tipomov.ID });
             return rowsAffected > 0;
         }
         #endregion

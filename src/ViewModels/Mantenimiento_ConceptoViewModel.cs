@@ -20,6 +20,13 @@ namespace CytaVo.ViewModels
             NuevoConceptoCommand = new RelayCommand(ModoNuevoConcepto, PuedeHabilitarBotones_concepto);
             GuardarRegistrosCommand = new AsyncRelayCommand(GuardarConceptoAsync, PuedeGuardarConcepto_concepto);
             CancelarCommand = new RelayCommand(IniciarConceptos, PuedeHabilitarBotones_concepto);
+            // The buttons follow Nombre and IsWorking as they change.
+            PropertyChanged += (_, _) =>
+            {
+                NuevoConceptoCommand.NotifyCanExecuteChanged();
+                GuardarRegistrosCommand.NotifyCanExecuteChanged();
+                CancelarCommand.NotifyCanExecuteChanged();
+            };
 
             // Carga inicial de datos
             IniciarConceptos();
@@ -56,6 +63,7 @@ namespace CytaVo.ViewModels
             // Assumes Conceptos was already loaded; before the first load finishes it is null and
             // this call throws.
             Conceptos.Add(nuevaEntrada); // agrega el nuevo registro a la coleccion
+            EstaEditando = false;
             OnPropertyChanged(nameof(PuedeEditar));
         }
 
@@ -63,20 +71,28 @@ namespace CytaVo.ViewModels
         public IAsyncRelayCommand GuardarRegistrosCommand { get; }
 
         /// <summary>
-        /// Only rows with ID 0 are inserted; edits to rows that already have an ID are not written
-        /// by this method.
+        /// Writes the typed Nombre into the double-tapped row and updates it, or else into each new
+        /// row (ID 0), which is inserted and takes its new ID; then the list is reloaded.
         /// </summary>
         private async Task GuardarConceptoAsync()
         {
             IsWorking = true; // frena y desabilita botones durante guardado
-            // If an insert does not set the ID back on the object, saving a second time inserts
-            // the same row again.
-            foreach (var concepto in Conceptos.Where(t => t.ID == 0)) // solo los que no tienen ID (nuevos registros)
+            if (EstaEditando)
             {
-                await _dbService.CreateConceptoAsync(concepto);
+                ConceptoSeleccionado.Nombre = Nombre;
+                await _dbService.UpdateConceptoAsync(ConceptoSeleccionado);
+            }
+            else
+            {
+                foreach (var concepto in Conceptos.Where(t => t.ID == 0)) // solo los que no tienen ID (nuevos registros)
+                {
+                    concepto.Nombre = Nombre;
+                    concepto.ID = await _dbService.CreateConceptoAsync(concepto);
+                }
             }
             IsWorking = false;
             Debug.WriteLine("Registro(s) guardados/actualizados");
+            IniciarConceptos();
         }
         /// <summary>
         /// Reads the view model's Nombre, not the name of any row in the grid.

@@ -21,6 +21,12 @@ namespace CytaVo.ViewModels
             NuevoDepartTrabajoCommand = new RelayCommand(ModoNuevoDepartTrabajo, PuedeHabilitarBotones_DepartTrabajo);
             GuardarRegistrosCommand = new AsyncRelayCommand(GuardarDepartTrabajoAsync);
             CancelarCommand = new RelayCommand(IniciarGruposTrabajo, PuedeHabilitarBotones_DepartTrabajo);
+            // The buttons follow Nombre, Descripcion and IsWorking as they change.
+            PropertyChanged += (_, _) =>
+            {
+                NuevoDepartTrabajoCommand.NotifyCanExecuteChanged();
+                CancelarCommand.NotifyCanExecuteChanged();
+            };
 
             // Carga inicial de datos
             IniciarGruposTrabajo();
@@ -57,6 +63,7 @@ namespace CytaVo.ViewModels
                 IsActive = true // aseguramos que el nuevo registro está activo, no es necesario porque ya el valor por defecto es true
             };
             GruposTrabajo.Add(nuevaEntrada); // agrega el nuevo registro a la coleccion
+            EstaEditando = false;
             OnPropertyChanged(nameof(PuedeEditar));
         }
 
@@ -64,17 +71,30 @@ namespace CytaVo.ViewModels
         public IAsyncRelayCommand GuardarRegistrosCommand { get; }
 
         /// <summary>
-        /// Saves only the last row in the grid, whatever its ID, so several new rows need one Save
-        /// each while they are last; an empty or null list does nothing.
+        /// Writes the typed Nombre and Descripcion into the double-tapped row and updates it, or else
+        /// into the last row of the grid when it is new (ID 0), which is inserted and takes its new
+        /// ID; an empty or null list does nothing. The list is then reloaded.
         /// </summary>
         private async Task GuardarDepartTrabajoAsync()
         {
             var ultimo = GruposTrabajo?.LastOrDefault();
             if (ultimo == null) return;
-            await _dbService.CreateDepartamentoAsync(ultimo);
-            // IsWorking is cleared here but never set at the start of this method.
+            IsWorking = true;
+            if (EstaEditando)
+            {
+                GrupoSeleccionado.Nombre = Nombre;
+                GrupoSeleccionado.Descripcion = Descripcion;
+                await _dbService.UpdateDepartamentoAsync(GrupoSeleccionado);
+            }
+            else if (ultimo.ID == 0)
+            {
+                ultimo.Nombre = Nombre;
+                ultimo.Descripcion = Descripcion;
+                ultimo.ID = await _dbService.CreateDepartamentoAsync(ultimo);
+            }
             IsWorking = false;
             Debug.WriteLine($"DepartTrabajo guardado/actualizado.'{ultimo.Nombre}'­­­­'{ultimo.Descripcion}'");
+            IniciarGruposTrabajo();
         }
 
         /// <summary>

@@ -21,6 +21,13 @@ namespace CytaVo.ViewModels
             NuevoTipoMovCommand = new RelayCommand(ModoNuevoTipoMov, PuedeHabilitarBotones_tipoMov);
             GuardarRegistrosCommand = new AsyncRelayCommand(GuardarTipoMovAsync, PuedeGuardarTipoMov);
             CancelarCommand = new RelayCommand(IniciarTipoMov, PuedeHabilitarBotones_tipoMov);
+            // The buttons follow Nombre and IsWorking as they change.
+            PropertyChanged += (_, _) =>
+            {
+                NuevoTipoMovCommand.NotifyCanExecuteChanged();
+                GuardarRegistrosCommand.NotifyCanExecuteChanged();
+                CancelarCommand.NotifyCanExecuteChanged();
+            };
 
             // Carga inicial de datos
             IniciarTipoMov();
@@ -55,6 +62,7 @@ namespace CytaVo.ViewModels
                 IsActive = true // aseguramos que el nuevo registro está activo, no es necesario porque ya el valor por defecto es true
             };
             TipoMovimientos.Add(nuevaEntrada); // agrega el nuevo registro a la coleccion
+            EstaEditando = false;
             OnPropertyChanged(nameof(PuedeEditar));
         }
 
@@ -62,18 +70,28 @@ namespace CytaVo.ViewModels
         public IAsyncRelayCommand GuardarRegistrosCommand { get; }
 
         /// <summary>
-        /// Inserts rows whose ID is 0 one by one; changes to existing rows are not saved here.
+        /// Writes the typed Nombre into the double-tapped row and updates it, or else into each new
+        /// row (ID 0), which is inserted and takes its new ID; then the list is reloaded.
         /// </summary>
         private async Task GuardarTipoMovAsync()
         {
             IsWorking = true; // frena y desabilita botones durante guardado
-            // Rows whose ID is not updated after insert would be inserted again on the next Save.
-            foreach (var tipomov in TipoMovimientos.Where(t => t.ID == 0)) // solo los que no tienen ID (nuevos registros)
+            if (EstaEditando)
             {
-                await _dbService.CreateTipoMovimientoAsync(tipomov);
+                TipoMovSeleccionado.Nombre = Nombre;
+                await _dbService.UpdateTipoMovimientoAsync(TipoMovSeleccionado);
+            }
+            else
+            {
+                foreach (var tipomov in TipoMovimientos.Where(t => t.ID == 0)) // solo los que no tienen ID (nuevos registros)
+                {
+                    tipomov.Nombre = Nombre;
+                    tipomov.ID = await _dbService.CreateTipoMovimientoAsync(tipomov);
+                }
             }
             IsWorking = false;
             Debug.WriteLine("Registro(s) guardados/actualizados");
+            IniciarTipoMov();
         }
         private bool PuedeGuardarTipoMov() // deshabilita el boton de "Guardar" si no hay datos en los campos o si se está trabajando
         {

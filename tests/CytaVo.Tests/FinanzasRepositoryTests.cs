@@ -58,4 +58,27 @@ public class FinanzasRepositoryTests
             "1;2026-11-06;6450;Gasto;Ventas;Comida;\"Almuerzo\"",
         }, File.ReadAllLines(archivo));
     }
+
+    [Fact]
+    public async Task Catalogue_updates_write_an_existing_row_and_answer_false_for_a_missing_one()
+    {
+        var concepto = new Concepto { Nombre = "Comida" };
+        var departamento = new DepartTrabajo { Nombre = "Ventas", Descripcion = "Tienda" };
+        var tipo = new TipoMovimiento { Nombre = "Gasto" };
+        concepto.ID = await _repo.CreateConceptoAsync(concepto);
+        departamento.ID = await _repo.CreateDepartamentoAsync(departamento);
+        tipo.ID = await _repo.CreateTipoMovimientoAsync(tipo);
+        (concepto.Nombre, departamento.Nombre, departamento.Descripcion, tipo.Nombre) = ("Cena", "Compras", "Oficina", "Ingreso");
+
+        Assert.True(await _repo.UpdateConceptoAsync(concepto));
+        Assert.True(await _repo.UpdateDepartamentoAsync(departamento));
+        Assert.True(await _repo.UpdateTipoMovimientoAsync(tipo));
+        Assert.Equivalent(concepto, (await _repo.GetAllConceptosAsync()).Single());
+        Assert.Equivalent(departamento, (await _repo.GetAllDepartamentosAsync()).Single());
+        Assert.Equivalent(tipo, (await _repo.GetAllTiposMovimientoAsync()).Single());
+
+        Assert.False(await _repo.UpdateConceptoAsync(new Concepto { ID = 99, Nombre = "X" }));
+        Assert.False(await _repo.UpdateDepartamentoAsync(new DepartTrabajo { ID = 99, Nombre = "X" }));
+        Assert.False(await _repo.UpdateTipoMovimientoAsync(new TipoMovimiento { ID = 99, Nombre = "X" }));
+    }
 }
