@@ -308,7 +308,7 @@ namespace CytaVo;
             $"{m.TipoMovNombre};" +               // ← Nombre real de tipo
             $"{m.DeptoTrabajoNombre};" +          // ← Nombre real de departamento
             $"{m.ConceptoNombre};" +              // ← Nombre real de concepto
-            $"\"{m.Descripcion}\""
+            $"\"{m.Descripcion?.Replace("\"", "\"\"")}\""
         );
     }
 

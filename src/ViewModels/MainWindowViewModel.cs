@@ -90,17 +90,24 @@ namespace CytaVo.ViewModels;
         }
 
         /// <summary>
-        /// Runs on the ReloadEvent raised by the movement form's view model. It is async void, so a
-        /// failed query throws outside any catch, unlike CargarDatos. Only Movimientos is reloaded;
+        /// Runs on the ReloadEvent raised by the movement form's view model. Like CargarDatos, a
+        /// failed query only goes to the console. Only Movimientos is reloaded;
         /// concepts, departments and types keep their old lists.
         /// </summary>
         private async void MwvmOnReloadEvent(object sender, EventArgs e)
         {
-            var movimientosTask = _repository.GetAllMovimientosCompletosAsync();
-            
-            // Assigns a new collection instead of changing the old one, so the generated property
-            // raises its change notice and the list is rebound.
-            Movimientos = new ObservableCollection<MovimientoCompleto>(await movimientosTask);
+            try
+            {
+                var movimientosTask = _repository.GetAllMovimientosCompletosAsync();
+
+                // Assigns a new collection instead of changing the old one, so the generated property
+                // raises its change notice and the list is rebound.
+                Movimientos = new ObservableCollection<MovimientoCompleto>(await movimientosTask);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"Error al recargar movimientos: {ex.Message}");
+            }
         }
 
         [RelayCommand]

@@ -33,16 +33,22 @@ namespace CytaVo.ViewModels
         }
 
         /// <summary>
-        /// Async void, so an exception from the database call is not caught here and IsWorking
-        /// stays true if the load fails.
+        /// Async void: a failing query only goes to the console and the list keeps what it held.
         /// </summary>
         private async void IniciarConceptos() // carga inicial de datos
         {
             IsWorking = true;
-            var todos = await _dbService.GetAllConceptosAsync();
+            try
+            {
+                var todos = await _dbService.GetAllConceptosAsync();
 
-            // Mostramos solo los que son 'Movimiento' (IsActive = true)
-            Conceptos = new ObservableCollection<Concepto>(todos.Where(t => t.IsActive));
+                // Mostramos solo los que son 'Movimiento' (IsActive = true)
+                Conceptos = new ObservableCollection<Concepto>(todos.Where(t => t.IsActive));
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"Error al cargar conceptos: {ex.Message}");
+            }
 
             IsWorking = false;
         }

@@ -33,15 +33,22 @@ namespace CytaVo.ViewModels
         }
         
         /// <summary>
-        /// Async void: a failing query is not caught and IsWorking stays true.
+        /// Async void: a failing query only goes to the console and the list keeps what it held.
         /// </summary>
         private async void IniciarGruposTrabajo()
         {
             IsWorking = true;
-            var todos = await _dbService.GetAllDepartamentosAsync();
+            try
+            {
+                var todos = await _dbService.GetAllDepartamentosAsync();
 
-            // Mostramos solo los que son 'Grupo' (IsActive = true)
-            GruposTrabajo = new ObservableCollection<DepartTrabajo>(todos.Where(t => t.IsActive));
+                // Mostramos solo los que son 'Grupo' (IsActive = true)
+                GruposTrabajo = new ObservableCollection<DepartTrabajo>(todos.Where(t => t.IsActive));
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"Error al cargar departamentos: {ex.Message}");
+            }
 
             IsWorking = false;
             OnPropertyChanged(nameof(PuedeEditar));

@@ -34,15 +34,22 @@ namespace CytaVo.ViewModels
         }
 
         /// <summary>
-        /// Async void: an exception from the query is not caught and IsWorking stays true.
+        /// Async void: a failing query only goes to the console and the list keeps what it held.
         /// </summary>
         private async void IniciarTipoMov() // carga inicial de datos
         {
             IsWorking = true;
-            var todos = await _dbService.GetAllTiposMovimientoAsync();
+            try
+            {
+                var todos = await _dbService.GetAllTiposMovimientoAsync();
 
-            // Mostramos solo los que son 'Movimiento' (IsActive = true)
-            TipoMovimientos = new ObservableCollection<TipoMovimiento>(todos.Where(t => t.IsActive));
+                // Mostramos solo los que son 'Movimiento' (IsActive = true)
+                TipoMovimientos = new ObservableCollection<TipoMovimiento>(todos.Where(t => t.IsActive));
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"Error al cargar tipos de movimiento: {ex.Message}");
+            }
 
             IsWorking = false;
             OnPropertyChanged(nameof(PuedeEditar));

@@ -32,32 +32,38 @@ namespace CytaVo.ViewModels
         }
 
         /// <summary>
-        /// Fills the three combos from the DepartTrabajo, TipoMovimiento and Concepto tables.
+        /// Fills the three combos from the DepartTrabajo, TipoMovimiento and Concepto tables; a
+        /// failing query only goes to the console.
         /// </summary>
         private async void CargarListasDesplegables()
         {
-            DepartTrabajos = new ObservableCollection<DepartTrabajo>(await _repository.GetAllDepartamentosAsync());
-            TipoMovimientos = new ObservableCollection<TipoMovimiento>(await _repository.GetAllTiposMovimientoAsync());
-            Conceptos = new ObservableCollection<Concepto>(await _repository.GetAllConceptosAsync());
+            try
+            {
+                DepartTrabajos = new ObservableCollection<DepartTrabajo>(await _repository.GetAllDepartamentosAsync());
+                TipoMovimientos = new ObservableCollection<TipoMovimiento>(await _repository.GetAllTiposMovimientoAsync());
+                Conceptos = new ObservableCollection<Concepto>(await _repository.GetAllConceptosAsync());
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"Error al cargar listas: {ex.Message}");
+            }
         }
 
         /// <summary>
-        /// Closes the application's main window, not only this window.
+        /// Closes only this window; the main window stays open.
         /// </summary>
         private void Salir()
         {
-            var current = Avalonia.Application.Current?.ApplicationLifetime
-            as Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime;
-
-            current?.MainWindow?.Close(); // reomendado: SecondWindow?.Close();  o current?.Shutdown();
+            GetCurrentWindow<MovimientoWindow>()?.Close();
         }
 
         /// <summary>
         /// Builds a MovimientoViewModel from the form, stores it as a movement registered now and
-        /// raises ReloadEvent.
+        /// raises ReloadEvent; nothing is stored until a department, a type and a concept are chosen.
         /// </summary>
         private async Task GuardarDatos()
         {
+            if (DepartaDepartTrabajoSeleccionado == null || TipoMovimientoSelecionado == null || ConceptoSeleccionado == null) return;
             // captura los datos de la ventana y los envía a la base de datos
             var _item = new MovimientoViewModel
             {

@@ -46,7 +46,7 @@ public class FinanzasRepositoryTests
     public async Task Export_writes_the_header_and_one_line_per_movement_with_its_names()
     {
         await CrearMovimientoAsync("Gasto", "Comida", 6450, new DateTime(2026, 11, 6), "Almuerzo");
-        await CrearMovimientoAsync("Ingreso", "Viaje", 100, new DateTime(2026, 12, 1), "Taxi");
+        await CrearMovimientoAsync("Ingreso", "Viaje", 100, new DateTime(2026, 12, 1), "Taxi \"nocturno\"");
         var archivo = Path.GetTempFileName();
 
         Assert.Equal(archivo, await _repo.ExportToCsvAsync(archivo));
@@ -54,7 +54,7 @@ public class FinanzasRepositoryTests
         Assert.Equal(new[]
         {
             "ID;FechaMovimiento;Monto;TipoMovimiento;Departamento;Concepto;Descripcion",
-            "2;2026-12-01;100;Ingreso;Ventas;Viaje;\"Taxi\"",
+            "2;2026-12-01;100;Ingreso;Ventas;Viaje;\"Taxi \"\"nocturno\"\"\"",
             "1;2026-11-06;6450;Gasto;Ventas;Comida;\"Almuerzo\"",
         }, File.ReadAllLines(archivo));
     }

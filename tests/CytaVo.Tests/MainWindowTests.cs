@@ -2,7 +2,10 @@ using Avalonia.Controls;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.VisualTree;
+using Avalonia.Threading;
 using CommunityToolkit.Mvvm.Input;
+using Dapper;
+using Microsoft.Data.Sqlite;
 using CytaVo.Models;
 using CytaVo.ViewModels;
 using CytaVo.Views;
@@ -72,5 +75,50 @@ public class MainWindowTests
         Assert.Equal((tipo, depto, concepto, new DateTime(2026, 11, 7), "Almuerzo 7"), (ultimo.TipoMov, ultimo.DeptoTrabajo, ultimo.Concepto, ultimo.FechaMovimiento, ultimo.Descripcion));
         Assert.True(DateTime.Now - ultimo.FechaRegistro < TimeSpan.FromMinutes(1));
         Assert.Equal(new[] { "Almuerzo 7", "Almuerzo 6" }, principal.Movimientos.Select(m => m.Descripcion));
+    }
+
+    [AvaloniaFact]
+    public async Task The_movement_form_stores_nothing_until_three_are_chosen_and_Cancelar_closes_only_the_form()
+    {
+        var repo = TestApp.NuevaBase();
+        await repo.CreateDepartamentoAsync(new DepartTrabajo { Nombre = "Ventas" });
+        var principal = TestApp.AbrirVentanaPrincipal();
+        ((MainWindowViewModel)principal.DataContext!).AgregarMovimientoCommand.Execute(null);
+        var form = TestApp.Lifetime.Windows.OfType<MovimientoWindow>().Single();
+        var vm = (MovimientoWindowViewModel)form.DataContext!;
+        vm.DepartaDepartTrabajoSeleccionado = vm.DepartTrabajos.Single();
+
+        await ((IAsyncRelayCommand)vm.GuardarDatosAsyncCommand).ExecuteAsync(null);
+        vm.SalirCommand.Execute(null);
+
+        Assert.Empty(await repo.GetAllMovimientosAsync());
+        Assert.False(form.IsVisible);
+        Assert.True(principal.IsVisible);
+    }
+
+    [AvaloniaFact]
+    public void A_failing_query_only_goes_to_the_console()
+    {
+        // Not async, so that xunit reports an exception thrown from an async void handler.
+        var repo = TestApp.NuevaBase();
+        repo.CreateDepartamentoAsync(new DepartTrabajo { Nombre = "Ventas" }).Wait();
+        repo.CreateTipoMovimientoAsync(new TipoMovimiento { Nombre = "Gasto" }).Wait();
+        repo.CreateConceptoAsync(new Concepto { Nombre = "Comida" }).Wait();
+        var principal = (MainWindowViewModel)TestApp.AbrirVentanaPrincipal().DataContext!;
+        principal.AgregarConceptoCommand.Execute(null);
+        principal.AgregarMovimientoCommand.Execute(null);
+        var conceptos = (Mantenimiento_ConceptoViewModel)TestApp.Lifetime.Windows.OfType<Mantenimiento_Concepto>().Single().DataContext!;
+        var vm = (MovimientoWindowViewModel)TestApp.Lifetime.Windows.OfType<MovimientoWindow>().Single().DataContext!;
+        (vm.DepartaDepartTrabajoSeleccionado, vm.TipoMovimientoSelecionado, vm.ConceptoSeleccionado) = (vm.DepartTrabajos[0], vm.TipoMovimientos[0], vm.Conceptos[0]);
+        using (var conexion = new SqliteConnection("Data Source=finanzas.db"))
+            conexion.Execute("ALTER TABLE Concepto RENAME TO Otro");
+
+        conceptos.CancelarCommand.Execute(null);
+        vm.GuardarDatosAsyncCommand.Execute(null);
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.False(conceptos.IsWorking);
+        Assert.Single(repo.GetAllMovimientosAsync().Result);
+        Assert.Empty(principal.Movimientos);
     }
 }
