@@ -63,13 +63,13 @@ namespace CytaVo.ViewModels
         /// </summary>
         private async Task GuardarDatos()
         {
-            if (DepartaDepartTrabajoSeleccionado == null || TipoMovimientoSelecionado == null || ConceptoSeleccionado == null) return;
+            if (DepartTrabajoSeleccionado == null || TipoMovimientoSelecionado == null || ConceptoSeleccionado == null) return;
             // captura los datos de la ventana y los envía a la base de datos
             var _item = new MovimientoViewModel
             {
                 ID = this._MovID,
                 FechaMovimiento = this.FechaMov.DateTime,
-                DepartTrabajoID = this.DepartaDepartTrabajoSeleccionado.ID,
+                DepartTrabajoID = this.DepartTrabajoSeleccionado.ID,
                 TipoMovID = this.TipoMovimientoSelecionado.ID,
                 ConceptoID = this.ConceptoSeleccionado.ID,
                 Monto = this.MontoDecimal,
@@ -109,7 +109,7 @@ namespace CytaVo.ViewModels
         /// <summary>
         /// The name of this property must match the binding in the view.
         /// </summary>
-        public DepartTrabajo DepartaDepartTrabajoSeleccionado
+        public DepartTrabajo DepartTrabajoSeleccionado
         {
             get => _depart_TrabajoSeleccionado;
             set => SetProperty(ref _depart_TrabajoSeleccionado, value);

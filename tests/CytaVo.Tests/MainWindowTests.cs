@@ -55,7 +55,7 @@ public class MainWindowTests
         var form = TestApp.Lifetime.Windows.OfType<MovimientoWindow>().Single();
         var vm = (MovimientoWindowViewModel)form.DataContext!;
         var monto = form.GetVisualDescendants().OfType<TextBox>().Single(t => t.Watermark == "Ingrese el monto");
-        vm.DepartaDepartTrabajoSeleccionado = vm.DepartTrabajos.Single();
+        vm.DepartTrabajoSeleccionado = vm.DepartTrabajos.Single();
         vm.TipoMovimientoSelecionado = vm.TipoMovimientos.Single();
         vm.ConceptoSeleccionado = vm.Conceptos.Single();
         foreach (var (tecleado, dia) in new[] { ("6450", 6), ("6450.50", 7) })
@@ -86,7 +86,7 @@ public class MainWindowTests
         ((MainWindowViewModel)principal.DataContext!).AgregarMovimientoCommand.Execute(null);
         var form = TestApp.Lifetime.Windows.OfType<MovimientoWindow>().Single();
         var vm = (MovimientoWindowViewModel)form.DataContext!;
-        vm.DepartaDepartTrabajoSeleccionado = vm.DepartTrabajos.Single();
+        vm.DepartTrabajoSeleccionado = vm.DepartTrabajos.Single();
 
         await ((IAsyncRelayCommand)vm.GuardarDatosAsyncCommand).ExecuteAsync(null);
         vm.SalirCommand.Execute(null);
@@ -109,7 +109,7 @@ public class MainWindowTests
         principal.AgregarMovimientoCommand.Execute(null);
         var conceptos = (Mantenimiento_ConceptoViewModel)TestApp.Lifetime.Windows.OfType<Mantenimiento_Concepto>().Single().DataContext!;
         var vm = (MovimientoWindowViewModel)TestApp.Lifetime.Windows.OfType<MovimientoWindow>().Single().DataContext!;
-        (vm.DepartaDepartTrabajoSeleccionado, vm.TipoMovimientoSelecionado, vm.ConceptoSeleccionado) = (vm.DepartTrabajos[0], vm.TipoMovimientos[0], vm.Conceptos[0]);
+        (vm.DepartTrabajoSeleccionado, vm.TipoMovimientoSelecionado, vm.ConceptoSeleccionado) = (vm.DepartTrabajos[0], vm.TipoMovimientos[0], vm.Conceptos[0]);
         using (var conexion = new SqliteConnection("Data Source=finanzas.db"))
             conexion.Execute("ALTER TABLE Concepto RENAME TO Otro");
 
