@@ -18,7 +18,7 @@ namespace CytaVo.ViewModels
         public Mantenimiento_ConceptoViewModel()   // constructor de la clase
         {
             NuevoConceptoCommand = new RelayCommand(ModoNuevoConcepto, PuedeHabilitarBotones_concepto);
-            GuardarRegistrosCommand = new AsyncRelayCommand(GuardarConceptoAsync, PuedeGuardarConcepto_concepto);
+            GuardarRegistrosCommand = new AsyncRelayCommand(GuardarConceptoAsync, PuedeGuardarConcepto);
             CancelarCommand = new RelayCommand(IniciarConceptos, PuedeHabilitarBotones_concepto);
             // The buttons follow Nombre and IsWorking as they change.
             PropertyChanged += (_, _) =>
@@ -103,7 +103,7 @@ namespace CytaVo.ViewModels
         /// <summary>
         /// Reads the view model's Nombre, not the name of any row in the grid.
         /// </summary>
-        private bool PuedeGuardarConcepto_concepto() // deshabilita el boton de "Guardar" si no hay datos en los campos o si se está trabajando
+        private bool PuedeGuardarConcepto() // deshabilita el boton de "Guardar" si no hay datos en los campos o si se está trabajando
         {
             // Es mejor hacer la validación menos estricta en el string
             return !IsWorking
