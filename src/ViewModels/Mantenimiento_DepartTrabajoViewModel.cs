@@ -100,7 +100,7 @@ namespace CytaVo.ViewModels
                 ultimo.ID = await _dbService.CreateDepartamentoAsync(ultimo);
             }
             IsWorking = false;
-            Debug.WriteLine($"DepartTrabajo guardado/actualizado.'{ultimo.Nombre}'­­­­'{ultimo.Descripcion}'");
+            Debug.WriteLine($"DepartTrabajo guardado/actualizado.'{ultimo.Nombre}' '{ultimo.Descripcion}'");
             IniciarGruposTrabajo();
         }
 
