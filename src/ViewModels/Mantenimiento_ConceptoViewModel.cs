@@ -53,7 +53,7 @@ namespace CytaVo.ViewModels
             IsWorking = false;
         }
 
-        // ?? NUEVO COMANDO: New
+        // NUEVO COMANDO: New
         public IRelayCommand NuevoConceptoCommand { get; }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace CytaVo.ViewModels
             OnPropertyChanged(nameof(PuedeEditar));
         }
 
-        // ?? COMANDO DE GUARDADO (Lógica que llama al servicio)
+        // COMANDO DE GUARDADO (Lógica que llama al servicio)
         public IAsyncRelayCommand GuardarRegistrosCommand { get; }
 
         /// <summary>
@@ -115,11 +115,11 @@ namespace CytaVo.ViewModels
             return !IsWorking;
         }
 
-        // ?? COMANDO CANCELAR
+        // COMANDO CANCELAR
         public IRelayCommand CancelarCommand { get; }
 
         // ----------------------------------------------
-        // ?? PROPIEDADES PARA BINDING DIRECTO
+        // PROPIEDADES PARA BINDING DIRECTO
         // ----------------------------------------------
 
         private ObservableCollection<Concepto> _conceptos;  //  Propiedad principal

@@ -54,7 +54,7 @@ namespace CytaVo.ViewModels
             OnPropertyChanged(nameof(PuedeEditar));
         }
 
-        // ?? NUEVO COMANDO: New
+        // NUEVO COMANDO: New
         public IRelayCommand NuevoDepartTrabajoCommand { get; }
 
 
@@ -74,7 +74,7 @@ namespace CytaVo.ViewModels
             OnPropertyChanged(nameof(PuedeEditar));
         }
 
-        // ?? COMANDO DE GUARDADO (Lógica que llama al servicio)
+        // COMANDO DE GUARDADO (Lógica que llama al servicio)
         public IAsyncRelayCommand GuardarRegistrosCommand { get; }
 
         /// <summary>
@@ -117,11 +117,11 @@ namespace CytaVo.ViewModels
 
         }
 
-        // ?? COMANDO CANCELAR
+        // COMANDO CANCELAR
         public IRelayCommand CancelarCommand { get; }
 
         // ----------------------------------------------
-        // ?? PROPIEDADES PARA BINDING DIRECTO
+        // PROPIEDADES PARA BINDING DIRECTO
         // ----------------------------------------------
 
         private ObservableCollection<DepartTrabajo> _gruposTrabajo;  //  Propiedad principal

@@ -55,7 +55,7 @@ namespace CytaVo.ViewModels
             OnPropertyChanged(nameof(PuedeEditar));
         }
 
-        // ?? NUEVO COMANDO: New
+        // NUEVO COMANDO: New
         public IRelayCommand NuevoTipoMovCommand { get; }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace CytaVo.ViewModels
             OnPropertyChanged(nameof(PuedeEditar));
         }
 
-        // ?? COMANDO DE GUARDADO (Lógica que llama al servicio)
+        // COMANDO DE GUARDADO (Lógica que llama al servicio)
         public IAsyncRelayCommand GuardarRegistrosCommand { get; }
 
         /// <summary>
@@ -112,11 +112,11 @@ namespace CytaVo.ViewModels
             return !IsWorking;
         }
 
-        // ?? COMANDO CANCELAR
+        // COMANDO CANCELAR
         public IRelayCommand CancelarCommand { get; }
 
         // ----------------------------------------------
-        // ?? PROPIEDADES PARA BINDING DIRECTO
+        // PROPIEDADES PARA BINDING DIRECTO
         // ----------------------------------------------
 
         private ObservableCollection<TipoMovimiento> _tipoMovimientos;  //  Propiedad principal
