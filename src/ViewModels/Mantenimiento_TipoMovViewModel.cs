@@ -7,7 +7,7 @@ using System.Diagnostics;
 
 namespace CytaVo.ViewModels
 {
-    // --- VIEWMODEL PARA Mantenimiento_TipoMov.axaml ---
+    // --- VIEWMODEL PARA Mantenimiento_TipoMovimiento.axaml ---
     public partial class Mantenimiento_TipoMovViewModel : ViewModelBase
     {
         private readonly FinanzasRepository _dbService = new();
