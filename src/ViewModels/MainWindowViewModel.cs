@@ -98,11 +98,9 @@ namespace CytaVo.ViewModels;
         {
             try
             {
-                var movimientosTask = _repository.GetAllMovimientosCompletosAsync();
-
                 // Assigns a new collection instead of changing the old one, so the generated property
                 // raises its change notice and the list is rebound.
-                Movimientos = new ObservableCollection<MovimientoCompleto>(await movimientosTask);
+                Movimientos = new ObservableCollection<MovimientoCompleto>(await _repository.GetAllMovimientosCompletosAsync());
             }
             catch (Exception ex)
             {
@@ -132,8 +130,7 @@ namespace CytaVo.ViewModels;
             };
 
             // Returns the chosen path, or null if the dialog is cancelled.
-            var result = await saveFileDialog.ShowAsync(window);
-            return result;
+            return await saveFileDialog.ShowAsync(window);
         }
 
         
